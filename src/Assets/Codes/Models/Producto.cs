@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class Producto
+{
+    public int Id;
+    public string CodigoInterno;
+    public string CodigoProveedor;
+    public string CodigoReferencia;
+    public string NombreCorto;
+    public string DescripcionProducto;
+    public int? IdMarca;
+    public int? IdOrigen;
+    public int? IdCategoria;
+    public int? IdSubcategoria;
+    public DateTime? FechaAlta;
+    public DateTime? FechaModificacion;
+    public bool Estado;
+    public string Medida;
+    public List<string> Oems;
+    public List<string> NumerosParte;
+}
+
+// Producto con sus datos de venta en una sucursal.
+[Serializable]
+public class ProductoResultado : Producto
+{
+    public decimal Precio;
+    public int? TotalStock;
+    public string NombreUbicacion;
+    public int? IdUbicacionStock;
+    public string NombreSucursal;
+    public bool PermiteDescuentos;
+}
+
+[Serializable]
+public class AltaOModificacionProductoViewModel
+{
+    public int? Id;
+    public string CodigoInterno;
+    public string CodigoProveedor;
+    public string CodigoReferencia;
+    public string NombreCorto;
+    public string DescripcionProducto;
+    public int? IdMarca;
+    public int? IdOrigen;
+    public int? IdCategoria;
+    public int? IdSubcategoria;
+    public string Medida;
+    public List<string> Oems;
+    public List<string> NumerosParte;
+}
+
+[Serializable]
+public class TraerProductosNegocioViewModel
+{
+    public int IdSucursal;
+}

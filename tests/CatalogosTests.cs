@@ -3,9 +3,6 @@ using Xunit;
 
 public class CatalogosTests : Prueba
 {
-    private ApiController Api => escena.Api;
-    private DataManager Datos => escena.DataManager;
-
     [Fact]
     public void Marcas_AltaYListado()
     {

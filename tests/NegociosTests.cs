@@ -4,9 +4,6 @@ using Xunit;
 
 public class NegociosTests : Prueba
 {
-    private ApiController Api => escena.Api;
-    private DataManager Datos => escena.DataManager;
-
     [Fact]
     public void CargarNegocioFactura_SumaStockYFijaPrecio()
     {

@@ -6,9 +6,6 @@ using Xunit;
 
 public class ProductosTests : Prueba
 {
-    private ApiController Api => escena.Api;
-    private DataManager Datos => escena.DataManager;
-
     [Fact]
     public void ListarTodosLosProductos_LlenaDataManager()
     {

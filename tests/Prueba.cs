@@ -28,6 +28,8 @@ public abstract class Prueba : IDisposable
         escena.EjecutarFrames();
     }
 
+    protected ApiController Api => escena.Api;
+    protected DataManager Datos => escena.DataManager;
     protected string UltimoModal => escena.Modales.Last();
 
     public void Dispose()

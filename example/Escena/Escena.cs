@@ -161,20 +161,22 @@ public class Escena
             info.SetValue(componente, Convertir(texto, info.FieldType));
     }
 
-    // Llama un método público, como lo hace el OnClick de un botón.
-    public void Llamar(string objeto, string metodo, string argumentos)
+    // El método público de un objeto de la escena, o el método estático de una clase de los scripts.
+    private (object destino, MethodInfo info) Metodo(string objeto, string metodo)
     {
-        foreach (MonoBehaviour componente in objetos[objeto].GetComponents<MonoBehaviour>())
-        {
-            MethodInfo info = componente.GetType().GetMethod(metodo);
-            if (info == null)
-                continue;
-            ParameterInfo[] parametros = info.GetParameters();
-            string[] partes = parametros.Length > 1 ? argumentos.Split(' ', parametros.Length, StringSplitOptions.RemoveEmptyEntries) : new[] { argumentos };
-            info.Invoke(componente, parametros.Select((p, i) => Convertir(partes[i], p.ParameterType)).ToArray());
-            return;
-        }
-        throw new MissingMethodException(objeto, metodo);
+        var destinos = objetos.TryGetValue(objeto, out GameObject go)
+            ? go.GetComponents<MonoBehaviour>().Select(c => ((object)c, c.GetType()))
+            : new[] { ((object)null, typeof(ApiController).Assembly.GetType(objeto)) };
+        return destinos.Select(d => (d.Item1, d.Item2?.GetMethod(metodo))).FirstOrDefault(d => d.Item2 != null);
+    }
+
+    // Llama un método, como lo hace el OnClick de un botón; devuelve lo que devuelva el método.
+    public object Llamar(string objeto, string metodo, string argumentos)
+    {
+        var (destino, info) = Metodo(objeto, metodo);
+        ParameterInfo[] parametros = info.GetParameters();
+        string[] partes = parametros.Length > 1 ? argumentos.Split(' ', parametros.Length, StringSplitOptions.RemoveEmptyEntries) : new[] { argumentos };
+        return info.Invoke(destino, parametros.Select((p, i) => Convertir(partes[i], p.ParameterType)).ToArray());
     }
 
     // Hace clic en la fila N (desde 1) de la lista del objeto.
@@ -214,10 +216,11 @@ public class Escena
             Escribir(m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value);
         else if ((m = Regex.Match(linea, @"^(\w+)\.(\w+)\s*(.*)$")).Success)
         {
-            bool esMetodo = objetos[m.Groups[1].Value].GetComponents<MonoBehaviour>().Any(c => c.GetType().GetMethod(m.Groups[2].Value) != null);
-            if (!esMetodo)
+            if (Metodo(m.Groups[1].Value, m.Groups[2].Value).info == null)
                 return Leer(m.Groups[1].Value, m.Groups[2].Value) + Environment.NewLine;
-            Llamar(m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value);
+            object resultado = Llamar(m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value);
+            if (resultado != null)
+                return JsonConvert.SerializeObject(resultado) + Environment.NewLine;
         }
         else
             return Pantalla(linea);

@@ -25,11 +25,11 @@ public class Escena
     public readonly ReporteDelMesCaja ReporteCaja;
     public readonly List<string> Modales = new List<string>();
 
-    public Escena(int idSucursal = 1, int idCaja = 1)
+    public Escena()
     {
         DataManager = Crear<DataManager>("DataManager");
-        DataManager.sucursalActual = new Sucursal { id = idSucursal };
-        DataManager.CajaActual = new Caja { Id = idCaja };
+        DataManager.sucursalActual = new Sucursal { id = 1 };
+        DataManager.CajaActual = new Caja { Id = 1 };
         Api = Crear<ApiController>("ApiController");
         Cotizaciones = Crear<CotizacionesHandler>("Cotizaciones");
         Documentos = Crear<DocumentosHandler>("Documentos");

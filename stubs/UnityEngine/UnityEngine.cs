@@ -50,10 +50,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject, new()
-        {
-            return new T { name = typeof(T).Name };
-        }
     }
 
     public class GameObject : Object
@@ -228,13 +224,8 @@ namespace UnityEngine
                 if (!Avanzar(rutina))
                     rutinas.Remove(rutina);
             }
-            foreach (Object obj in destruidos)
-            {
-                if (obj is GameObject go)
-                    go.transform.SetParent(null);
-                else if (obj is Component c)
-                    c.gameObject.componentes.Remove(c);
-            }
+            foreach (GameObject go in destruidos.OfType<GameObject>())
+                go.transform.SetParent(null);
             destruidos.Clear();
             return rutinas.Count > 0;
         }
@@ -257,14 +248,6 @@ namespace UnityEngine
     public struct Color
     {
         public float r, g, b, a;
-
-        public Color(float r, float g, float b, float a = 1f)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
     }
 
     public static class Debug

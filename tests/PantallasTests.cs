@@ -67,7 +67,7 @@ public class PantallasTests : Prueba
     {
         escena.Escribir("Documentos", "elementosPorPagina", "1");
         Hacer(escena.Documentos.SolicitarDocumentos);
-        UnityEngine.UI.Button siguiente = (UnityEngine.UI.Button)typeof(DocumentosHandler).GetField("botonPaginaSiguiente", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(escena.Documentos);
+        UnityEngine.UI.Button siguiente = (UnityEngine.UI.Button)escena.Valor("Documentos", "botonPaginaSiguiente");
 
         Assert.Equal(("1", "2"), (Leer("Documentos", "paginaActualText"), Leer("Documentos", "TotalPaginasText")));
         Assert.True(siguiente.interactable);

@@ -141,11 +141,17 @@ public class Escena
         return Miembros(objeto).First(m => m.campo.Name == campo);
     }
 
+    // El valor de un campo de un objeto de la escena, como lo ve el inspector.
+    public object Valor(string objeto, string campo)
+    {
+        var (componente, info) = Miembro(objeto, campo);
+        return info.GetValue(componente);
+    }
+
     // El texto de un campo de texto o de entrada; otro valor, como JSON.
     public string Leer(string objeto, string campo)
     {
-        var (componente, info) = Miembro(objeto, campo);
-        object valor = info.GetValue(componente);
+        object valor = Valor(objeto, campo);
         return valor?.GetType().GetField("text")?.GetValue(valor) as string ?? JsonConvert.SerializeObject(valor);
     }
 

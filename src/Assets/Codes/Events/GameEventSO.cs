@@ -17,11 +17,19 @@ public class GameEventSO<T> : ScriptableObject
     {
         oyentes.Add(oyente);
     }
+
+    // Quien registra un oyente lo quita al desactivarse, para que no quede colgado del asset.
+    public void EliminarOyente(UnityAction<T> oyente)
+    {
+        oyentes.Remove(oyente);
+    }
 }
 
 // Evento de juego sin valor.
 public class GameEventSO : GameEventSO<object>
 {
+    private readonly Dictionary<UnityAction, UnityAction<object>> envoltorios = new Dictionary<UnityAction, UnityAction<object>>();
+
     public void Raise()
     {
         Raise(null);
@@ -29,7 +37,15 @@ public class GameEventSO : GameEventSO<object>
 
     public void RegistrarOyente(UnityAction oyente)
     {
-        RegistrarOyente(_ => oyente());
+        UnityAction<object> envoltorio = _ => oyente();
+        envoltorios[oyente] = envoltorio;
+        RegistrarOyente(envoltorio);
+    }
+
+    public void EliminarOyente(UnityAction oyente)
+    {
+        if (envoltorios.Remove(oyente, out UnityAction<object> envoltorio))
+            EliminarOyente(envoltorio);
     }
 }
 

@@ -370,10 +370,8 @@ public partial class ApiController : MonoBehaviour
             }
             try
             {
-                foreach (JSONNode kvp in respuesta)
+                foreach (JSONNode marcaJson in respuesta)
                 {
-                    JSONNode marcaJson = kvp;
-
                     Marca marca = new Marca
                     {
                         Id = marcaJson["id"].AsInt,
@@ -472,10 +470,8 @@ public partial class ApiController : MonoBehaviour
             }
             try
             {
-                foreach (JSONNode kvp in respuesta)
+                foreach (JSONNode medidaJson in respuesta)
                 {
-                    JSONNode medidaJson = kvp;
-
                     Medida medida = new Medida
                     {
                         Id = medidaJson["id"].AsInt,
@@ -568,10 +564,8 @@ public partial class ApiController : MonoBehaviour
             }
             try
             {
-                foreach (JSONNode kvp in respuesta)
+                foreach (JSONNode origenJson in respuesta)
                 {
-                    JSONNode origenJson = kvp;
-
                     Origen origen = new Origen
                     {
                         Id = origenJson["id"].AsInt,
